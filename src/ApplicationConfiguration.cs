@@ -1,0 +1,3 @@
+static class ApplicationConfiguration {
+    public static void Initialize() { Application.EnableVisualStyles(); Application.SetCompatibleTextRenderingDefault(false); }
+}
